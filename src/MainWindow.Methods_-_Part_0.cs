@@ -427,7 +427,7 @@ namespace T4MMapPad
         private void Menu_Code_RoundingDigits_Click(object sender, RoutedEventArgs e)
         {
             EditDialog win = new EditDialog();
-            TextBox txtDigits = win.AddTextBox("Digits:", new IntegerValidationRule(0, int.MaxValue), settings.RoundingDigitCount.ToString());
+            TextBox txtDigits = win.AddTextBox("Digits:", new IntegerValidationRule(0, 15), settings.RoundingDigitCount.ToString());
 
             if (win.ShowDialog() == true)
             {
