@@ -336,8 +336,9 @@ namespace T4MMapPad
         // The selection follows the mouse, the reference centre snapped to the grid and the others keeping their offsets
         private void GridView_MouseMove(object sender, MouseEventArgs e)
         {
+            if (MouseActionMode_Current != MouseActionMode.Move) return;
             Vector drag = e.GetPosition(CanvasMap) - MoveStart;
-            if (MouseActionMode_Current == MouseActionMode.Move && drag.Length > 0)
+            if (drag.Length > 0)
             {
                 Point target = MoveReference + drag;
                 Point snapped = new Point(Grid_Snap(target.X, settings.GridOffset.X), Grid_Snap(target.Y, settings.GridOffset.Y));
