@@ -7,6 +7,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Controls;
 using System.ComponentModel;
+using System.Globalization;
 
 using T4MMapPad.Dialogs;
 
@@ -95,9 +96,9 @@ namespace T4MMapPad
                     case SpacingMode.Horizontally:
                         #region Horizontally
                         {
-                            var SortedNodes = SelectedNodesList.OrderBy(s => double.Parse(s.Attributes.GetNamedItem("X").Value));
-                            double Xmin = double.Parse(SortedNodes.First().Attributes.GetNamedItem("X").Value);
-                            double Xmax = double.Parse(SortedNodes.Last().Attributes.GetNamedItem("X").Value);
+                            var SortedNodes = SelectedNodesList.OrderBy(s => double.Parse(s.Attributes.GetNamedItem("X").Value, CultureInfo.InvariantCulture));
+                            double Xmin = double.Parse(SortedNodes.First().Attributes.GetNamedItem("X").Value, CultureInfo.InvariantCulture);
+                            double Xmax = double.Parse(SortedNodes.Last().Attributes.GetNamedItem("X").Value, CultureInfo.InvariantCulture);
                             double DX = Xmax - Xmin;
                             double DL = DX / (SelectedNodesList.Count - 1);
 
@@ -105,7 +106,7 @@ namespace T4MMapPad
                             for (int i = 0; i < SelectedNodesList.Count - 1; i++)
                             {
                                 XmlNode node = SortedNodesArray[i];
-                                node.Attributes.GetNamedItem("X").Value = (Xmin + (DL * i)).ToString();
+                                node.Attributes.GetNamedItem("X").Value = (Xmin + (DL * i)).ToString(CultureInfo.InvariantCulture);
                             }
                             break;
                         }
@@ -113,9 +114,9 @@ namespace T4MMapPad
                     case SpacingMode.Vertically:
                         #region Vertically
                         {
-                            var SortedNodes = SelectedNodesList.OrderBy(s => double.Parse(s.Attributes.GetNamedItem("Y").Value));
-                            double Ymin = double.Parse(SortedNodes.First().Attributes.GetNamedItem("Y").Value);
-                            double Ymax = double.Parse(SortedNodes.Last().Attributes.GetNamedItem("Y").Value);
+                            var SortedNodes = SelectedNodesList.OrderBy(s => double.Parse(s.Attributes.GetNamedItem("Y").Value, CultureInfo.InvariantCulture));
+                            double Ymin = double.Parse(SortedNodes.First().Attributes.GetNamedItem("Y").Value, CultureInfo.InvariantCulture);
+                            double Ymax = double.Parse(SortedNodes.Last().Attributes.GetNamedItem("Y").Value, CultureInfo.InvariantCulture);
                             double DY = Ymax - Ymin;
                             double DL = DY / (SelectedNodesList.Count - 1);
 
@@ -123,7 +124,7 @@ namespace T4MMapPad
                             for (int i = 0; i < SelectedNodesList.Count - 1; i++)
                             {
                                 XmlNode node = SortedNodesArray[i];
-                                node.Attributes.GetNamedItem("Y").Value = (Ymin + (DL * i)).ToString();
+                                node.Attributes.GetNamedItem("Y").Value = (Ymin + (DL * i)).ToString(CultureInfo.InvariantCulture);
                             }
                             break;
                         }
@@ -169,7 +170,7 @@ namespace T4MMapPad
                                     double x = x_prev + gap;
                                     Canvas.SetLeft(img, x);
                                     double dx = (x + (img.Width / 2));
-                                    node.Attributes.GetNamedItem("X").Value = dx.ToString();
+                                    node.Attributes.GetNamedItem("X").Value = dx.ToString(CultureInfo.InvariantCulture);
                                 }
                             }
                             break;
@@ -200,7 +201,7 @@ namespace T4MMapPad
                                     double y = y_prev + gap;
                                     Canvas.SetTop(img, y);
                                     double dy = (y + (img.Height / 2));
-                                    node.Attributes.GetNamedItem("Y").Value = (dy - EditorYOffset).ToString();
+                                    node.Attributes.GetNamedItem("Y").Value = (dy - EditorYOffset).ToString(CultureInfo.InvariantCulture);
                                 }
                             }
                             break;
@@ -257,7 +258,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("X").Value = ((x + (DictNodes[node].Width / 2))).ToString();
+                                node.Attributes.GetNamedItem("X").Value = ((x + (DictNodes[node].Width / 2))).ToString(CultureInfo.InvariantCulture);
                             }
                             break;
                         }
@@ -281,7 +282,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("X").Value = ((x - (DictNodes[node].Width / 2))).ToString();
+                                node.Attributes.GetNamedItem("X").Value = ((x - (DictNodes[node].Width / 2))).ToString(CultureInfo.InvariantCulture);
                             }
                             break;
                         }
@@ -307,7 +308,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("X").Value = x.ToString();
+                                node.Attributes.GetNamedItem("X").Value = x.ToString(CultureInfo.InvariantCulture);
                             }
                             break;
                         }
@@ -333,7 +334,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("Y").Value = ((y + (DictNodes[node].Height / 2)) - EditorYOffset).ToString();
+                                node.Attributes.GetNamedItem("Y").Value = ((y + (DictNodes[node].Height / 2)) - EditorYOffset).ToString(CultureInfo.InvariantCulture);
                             }
                             break;
                         }
@@ -357,7 +358,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("Y").Value = ((y - (DictNodes[node].Height / 2)) - EditorYOffset).ToString();
+                                node.Attributes.GetNamedItem("Y").Value = ((y - (DictNodes[node].Height / 2)) - EditorYOffset).ToString(CultureInfo.InvariantCulture);
                             }
                             break;
                         }
@@ -383,7 +384,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("Y").Value = ((y) - EditorYOffset).ToString();
+                                node.Attributes.GetNamedItem("Y").Value = ((y) - EditorYOffset).ToString(CultureInfo.InvariantCulture);
                             }
                             break;
                         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -114,7 +115,7 @@ namespace T4MMapPad
         private bool Attribute_IsNumber(XmlNode node, string name, double min = double.NegativeInfinity)
         {
             XmlAttribute attribute = node.Attributes[name];
-            return attribute != null && double.TryParse(attribute.Value, out double value) && value >= min;
+            return attribute != null && double.TryParse(attribute.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) && value >= min;
         }
 
         // Called after each edit; with updateCode, writes the map back into the code pad, indented, without parsing it again
@@ -171,12 +172,12 @@ namespace T4MMapPad
 
         private double Node_GetNumber(XmlNode node, string name)
         {
-            return double.Parse(node.Attributes[name].Value);
+            return double.Parse(node.Attributes[name].Value, CultureInfo.InvariantCulture);
         }
 
         private void Node_SetNumber(XmlNode node, string name, double value)
         {
-            ((XmlElement)node).SetAttribute(name, value.ToString());
+            ((XmlElement)node).SetAttribute(name, value.ToString(CultureInfo.InvariantCulture));
         }
 
         internal Point Node_GetCenter(XmlNode node)
