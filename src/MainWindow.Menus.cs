@@ -603,7 +603,7 @@ namespace T4MMapPad
 
         private void Menu_View_ShadeColor_Click(object sender, RoutedEventArgs e)
         {
-            EditColorDialog win = new EditColorDialog(settings.ShadeColor, new Color() { ScA = (float)0.4, R = (Byte)00, G = (Byte)00, B = (Byte)22 });
+            EditColorDialog win = new EditColorDialog(settings.ShadeColor, new Color() { ScA = 0.4f, R = 0, G = 0, B = 22 });
             if (win.ShowDialog() == true)
             {
                 settings.ShadeColor = win.Color;

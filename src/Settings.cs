@@ -12,7 +12,7 @@ namespace T4MMapPad
         private int _RoundingDigitCount = 2;
         private double _GridSpacing = 10;
         private Vector _GridOffset = new Vector(0, 0);
-        private Color _ShadeColor = new Color() { ScA = (float)0.4, R = (byte)00, G = (byte)00, B = (byte)22 };
+        private Color _ShadeColor = new Color() { ScA = 0.4f, R = 0, G = 0, B = 22 };
         private bool _UseManipulationTool = true;
         private bool _ManipulationTool_ShowMoveCenterElement = true;
 
