@@ -183,9 +183,9 @@ namespace T4MMapPad
                             double Ymin = Canvas.GetTop(SortedNodes.First());
                             double Ymax = Canvas.GetTop(SortedNodes.Last()) + SortedNodes.Last().Height;
                             double DYSelection = Ymax - Ymin; // Maximum Possible Gap Space
-                            double DYNodeWidths = 0; // Sum of Node heights
-                            foreach (Rectangle node in SortedNodes) { DYNodeWidths += node.Height; }
-                            double DYGaps = DYSelection - DYNodeWidths;
+                            double DYNodeHeights = 0; // Sum of Node heights
+                            foreach (Rectangle node in SortedNodes) { DYNodeHeights += node.Height; }
+                            double DYGaps = DYSelection - DYNodeHeights;
                             double gap = DYGaps / (SelectedNodesList.Count - 1); // Gap Size
 
                             Rectangle[] SortedNodesArray = SortedNodes.ToArray();
