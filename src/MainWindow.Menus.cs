@@ -169,8 +169,7 @@ namespace T4MMapPad
                                     double x_prev = Canvas.GetLeft(img_prev) + img_prev.Width;
                                     double x = x_prev + gap;
                                     Canvas.SetLeft(img, x);
-                                    double dx = (x + (img.Width / 2));
-                                    node.Attributes.GetNamedItem("X").Value = dx.ToString(CultureInfo.InvariantCulture);
+                                    node.Attributes.GetNamedItem("X").Value = (x + (img.Width / 2)).ToString(CultureInfo.InvariantCulture);
                                 }
                             }
                             break;
@@ -200,8 +199,7 @@ namespace T4MMapPad
                                     double y_prev = Canvas.GetTop(img_prev) + img_prev.Height;
                                     double y = y_prev + gap;
                                     Canvas.SetTop(img, y);
-                                    double dy = (y + (img.Height / 2));
-                                    node.Attributes.GetNamedItem("Y").Value = (dy - EditorYOffset).ToString(CultureInfo.InvariantCulture);
+                                    node.Attributes.GetNamedItem("Y").Value = ((y + (img.Height / 2)) - EditorYOffset).ToString(CultureInfo.InvariantCulture);
                                 }
                             }
                             break;
