@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Controls;
 using System.ComponentModel;
-using System.Globalization;
 
 using T4MMapPad.Dialogs;
 
@@ -96,9 +95,9 @@ namespace T4MMapPad
                     case SpacingMode.Horizontally:
                         #region Horizontally
                         {
-                            var SortedNodes = SelectedNodesList.OrderBy(s => double.Parse(s.Attributes.GetNamedItem("X").Value, CultureInfo.InvariantCulture));
-                            double Xmin = double.Parse(SortedNodes.First().Attributes.GetNamedItem("X").Value, CultureInfo.InvariantCulture);
-                            double Xmax = double.Parse(SortedNodes.Last().Attributes.GetNamedItem("X").Value, CultureInfo.InvariantCulture);
+                            var SortedNodes = SelectedNodesList.OrderBy(s => Node_GetNumber(s, "X"));
+                            double Xmin = Node_GetNumber(SortedNodes.First(), "X");
+                            double Xmax = Node_GetNumber(SortedNodes.Last(), "X");
                             double DX = Xmax - Xmin;
                             double DL = DX / (SelectedNodesList.Count - 1);
 
@@ -106,7 +105,7 @@ namespace T4MMapPad
                             for (int i = 0; i < SelectedNodesList.Count - 1; i++)
                             {
                                 XmlNode node = SortedNodesArray[i];
-                                node.Attributes.GetNamedItem("X").Value = (Xmin + (DL * i)).ToString(CultureInfo.InvariantCulture);
+                                Node_SetNumber(node, "X", Xmin + (DL * i));
                             }
                             break;
                         }
@@ -114,9 +113,9 @@ namespace T4MMapPad
                     case SpacingMode.Vertically:
                         #region Vertically
                         {
-                            var SortedNodes = SelectedNodesList.OrderBy(s => double.Parse(s.Attributes.GetNamedItem("Y").Value, CultureInfo.InvariantCulture));
-                            double Ymin = double.Parse(SortedNodes.First().Attributes.GetNamedItem("Y").Value, CultureInfo.InvariantCulture);
-                            double Ymax = double.Parse(SortedNodes.Last().Attributes.GetNamedItem("Y").Value, CultureInfo.InvariantCulture);
+                            var SortedNodes = SelectedNodesList.OrderBy(s => Node_GetNumber(s, "Y"));
+                            double Ymin = Node_GetNumber(SortedNodes.First(), "Y");
+                            double Ymax = Node_GetNumber(SortedNodes.Last(), "Y");
                             double DY = Ymax - Ymin;
                             double DL = DY / (SelectedNodesList.Count - 1);
 
@@ -124,7 +123,7 @@ namespace T4MMapPad
                             for (int i = 0; i < SelectedNodesList.Count - 1; i++)
                             {
                                 XmlNode node = SortedNodesArray[i];
-                                node.Attributes.GetNamedItem("Y").Value = (Ymin + (DL * i)).ToString(CultureInfo.InvariantCulture);
+                                Node_SetNumber(node, "Y", Ymin + (DL * i));
                             }
                             break;
                         }
@@ -169,7 +168,7 @@ namespace T4MMapPad
                                     double x_prev = Canvas.GetLeft(img_prev) + img_prev.Width;
                                     double x = x_prev + gap;
                                     Canvas.SetLeft(img, x);
-                                    node.Attributes.GetNamedItem("X").Value = (x + (img.Width / 2)).ToString(CultureInfo.InvariantCulture);
+                                    Node_SetNumber(node, "X", x + (img.Width / 2));
                                 }
                             }
                             break;
@@ -199,7 +198,7 @@ namespace T4MMapPad
                                     double y_prev = Canvas.GetTop(img_prev) + img_prev.Height;
                                     double y = y_prev + gap;
                                     Canvas.SetTop(img, y);
-                                    node.Attributes.GetNamedItem("Y").Value = ((y + (img.Height / 2)) - EditorYOffset).ToString(CultureInfo.InvariantCulture);
+                                    Node_SetNumber(node, "Y", (y + (img.Height / 2)) - EditorYOffset);
                                 }
                             }
                             break;
@@ -256,7 +255,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("X").Value = ((x + (DictNodes[node].Width / 2))).ToString(CultureInfo.InvariantCulture);
+                                Node_SetNumber(node, "X", x + (DictNodes[node].Width / 2));
                             }
                             break;
                         }
@@ -280,7 +279,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("X").Value = ((x - (DictNodes[node].Width / 2))).ToString(CultureInfo.InvariantCulture);
+                                Node_SetNumber(node, "X", x - (DictNodes[node].Width / 2));
                             }
                             break;
                         }
@@ -306,7 +305,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("X").Value = x.ToString(CultureInfo.InvariantCulture);
+                                Node_SetNumber(node, "X", x);
                             }
                             break;
                         }
@@ -332,7 +331,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("Y").Value = ((y + (DictNodes[node].Height / 2)) - EditorYOffset).ToString(CultureInfo.InvariantCulture);
+                                Node_SetNumber(node, "Y", (y + (DictNodes[node].Height / 2)) - EditorYOffset);
                             }
                             break;
                         }
@@ -356,7 +355,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("Y").Value = ((y - (DictNodes[node].Height / 2)) - EditorYOffset).ToString(CultureInfo.InvariantCulture);
+                                Node_SetNumber(node, "Y", (y - (DictNodes[node].Height / 2)) - EditorYOffset);
                             }
                             break;
                         }
@@ -382,7 +381,7 @@ namespace T4MMapPad
                             }
                             foreach (XmlNode node in SelectedNodesList)
                             {
-                                node.Attributes.GetNamedItem("Y").Value = ((y) - EditorYOffset).ToString(CultureInfo.InvariantCulture);
+                                Node_SetNumber(node, "Y", y - EditorYOffset);
                             }
                             break;
                         }
